@@ -81,16 +81,17 @@ public class PromotionTests {
 	}
 
 	[Fact]
-	public void ClosePanelHidesThePanelOnlyOnceTheServerHasAnswered () {
+	public void ClosePanelHidesThePanelWithOrWithoutTheServer () {
 		Assert.Contains ("panel hidden", Launch (Serve (home + "/server", 1), "closePanel"));
-		Assert.Contains ("panel shown 400x250", Launch (Unreachable, "closePanel"));
+		Assert.Contains ("panel hidden", Launch (Unreachable, "closePanel"));
 	}
 
 	[Fact]
-	public void UnavailablePromotionDownloadsNothingAndAFailedImageStaysHidden () {
+	public void UnavailablePromotionDownloadsNothingAndAFailedImageIsRetried () {
 		Assert.EndsWith ("panel hidden\niconOne hidden\niconTwo hidden\n", Launch (Serve (home + "/off", 1, available: false)));
 		Assert.Empty (Saved);
 
 		Assert.EndsWith ("panel hidden\n" + Icons, Launch (Serve (home + "/on", 2, image: "missing.png")));
+		Assert.EndsWith ("panel shown 400x250\n" + Icons, Launch (Serve (home + "/on", 2)));
 	}
 }

@@ -121,6 +121,12 @@ Texture2D iconTwoTexture;
 
 
 	}
+	void OnDestroy () {
+
+		Server.OnDataRecived-= Server_OnDataRecived;
+
+		Server.OnDataFailedToRecive-= Server_OnDataFailedToRecive;
+	}
 	// Update is called once per frame
 	void Update () {
 		
@@ -128,11 +134,7 @@ Texture2D iconTwoTexture;
 
 	public void closePanel() {
 
-		if (Server.instance.HasServerData) {
-
-			panel.SetActive (false);
-
-		}
+		panel.SetActive (false);
 	}
 
 	public void openLink() {
@@ -191,8 +193,6 @@ Texture2D iconTwoTexture;
 
 		if (PlayerPrefs.GetInt ("Version", 0) != version ) {
 
-			PlayerPrefs.SetInt ("Version" , version );
-
 			return true;
 
 		} 
@@ -231,6 +231,8 @@ Texture2D iconTwoTexture;
 
 
 			
+		} else {
+			PlayerPrefs.SetInt ("Version" , version );
 		}
 
 
@@ -254,6 +256,7 @@ Texture2D iconTwoTexture;
 
 
 			saveImage (www.texture);
+			PlayerPrefs.SetInt ("Version" , version );
 
 			panel.SetActive(true);
 
