@@ -59,7 +59,7 @@ Texture2D iconTwoTexture;
 		Server.OnDataFailedToRecive+= Server_OnDataFailedToRecive;
 
 
-		if (Server.instance.HasServerData && downloadNewImages () ) {
+		if (Server.instance.HasServerData && hasNewVersion () ) {
 
 			getAppData ();
 
@@ -67,13 +67,13 @@ Texture2D iconTwoTexture;
 		    }
 
 
-		else if (Server.instance.HasServerData && ! downloadNewImages ()) {
+		else if (Server.instance.HasServerData && ! hasNewVersion ()) {
             loadFromMemory();
             Debug.Log("Promo - Loading Images from Memory");
 		    }
 
 
-		else if (! Server.instance.HasServerData  || ! downloadNewImages ()) {
+		else if (! Server.instance.HasServerData  || ! hasNewVersion ()) {
 
 			loadFromMemory ();
 
@@ -98,21 +98,21 @@ Texture2D iconTwoTexture;
 	void Server_OnDataRecived () {
 
 		
-		if (Server.instance.HasServerData && downloadNewImages () ) {
+		if (Server.instance.HasServerData && hasNewVersion () ) {
 
 			getAppData ();
 			Debug.Log("Promo - Downloading New Images");
 		}
 
 
-		else if (Server.instance.HasServerData && ! downloadNewImages ()) {
+		else if (Server.instance.HasServerData && ! hasNewVersion ()) {
 
 			loadFromMemory ();
 			Debug.Log("Promo - Loading Images from Memory");
 		}
 
 
-		else if (! Server.instance.HasServerData  || ! downloadNewImages ()) {
+		else if (! Server.instance.HasServerData  || ! hasNewVersion ()) {
 
 			loadFromMemory ();
 			Debug.Log("Promo - Loading Images from Memory");
@@ -139,7 +139,7 @@ Texture2D iconTwoTexture;
 
 	public void openLink() {
 
-		if (! Server.instance.HasServerData || ! downloadNewImages ()) {
+		if (! Server.instance.HasServerData || ! hasNewVersion ()) {
 			
 			Application.OpenURL (PlayerPrefs.GetString("linkToOpen"));
 
@@ -155,7 +155,7 @@ Texture2D iconTwoTexture;
 
 	public void openIconOneLink() {
 
-		if (! Server.instance.HasServerData || ! downloadNewImages ()) {
+		if (! Server.instance.HasServerData || ! hasNewVersion ()) {
 			
 			Application.OpenURL (PlayerPrefs.GetString("linkToOpenIconOne"));
 
@@ -169,7 +169,7 @@ Texture2D iconTwoTexture;
 
 	public void openIconTwoLink() {
 		
-		if (! Server.instance.HasServerData || ! downloadNewImages ()) {
+		if (! Server.instance.HasServerData || ! hasNewVersion ()) {
 
 			Application.OpenURL (PlayerPrefs.GetString("linkToOpenIconTwo"));
 
@@ -183,7 +183,7 @@ Texture2D iconTwoTexture;
 
 
 
-	bool downloadNewImages () {
+	bool hasNewVersion () {
 
 
 		version = Int32.Parse (Server.instance.ServerObject ["parameters"] ["Version"].ToString ())   ;
